@@ -296,15 +296,16 @@ namespace TriviaGame
             List<TriviaLevelData> levels = new List<TriviaLevelData>();
 
             DirectoryInfo di = new DirectoryInfo(
-                this.Content.RootDirectory + "\\data\\levels");
+                Path.Combine(this.Content.RootDirectory, "data", "levels"));
 
             if (!di.Exists)
                 throw new DirectoryNotFoundException();
 
-            // Every file in the folder counts as a level, in the order GetFiles returns them, and
-            // that order fixes the level numbering. The name up to the first dot is the asset
-            // name, so "a.b.xnb" loads "a".
+            // Every file in the folder counts as a level, in file-name order, and that order fixes
+            // the level numbering. The name up to the first dot is the asset name, so "a.b.xnb"
+            // loads "a".
             FileInfo[] files = di.GetFiles();
+            Array.Sort(files, (a, b) => string.CompareOrdinal(a.Name, b.Name));
 
             foreach (FileInfo fi in files)
             {
