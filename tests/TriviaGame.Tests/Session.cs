@@ -176,7 +176,7 @@ namespace TriviaGame.Tests
         {
             Func<bool> down = () =>
             {
-                object value = screen.GetType().GetField(latch, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+                object value = Field<object>(screen, latch);
                 return value is bool[] ? ((bool[])value)[0] : (bool)value;
             };
             WaitFor(() => !down(), "the screen to see " + latch + " let go");
