@@ -70,6 +70,8 @@ namespace TriviaGame {
         protected void GetAvatarDes(IAsyncResult r) {
             avatarDesc = AvatarDescription.EndGetFromGamer(r);
 
+            if (avatarRenderer != null)
+                avatarRenderer.Dispose();
             avatarRenderer = new AvatarRenderer(avatarDesc, true);
 
             avatarAnimation = new AvatarAnimation(AvatarAnimationPreset.Stand0);

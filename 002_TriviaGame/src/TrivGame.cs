@@ -350,6 +350,9 @@ namespace TriviaGame
             // Chain to the currently-active game state.
             this.gameStates[this.gs].Update(gameTime);
 
+            // The audio engine processes its cues' state, stops and cleanup once a frame.
+            audioEngine.Update();
+
             base.Update(gameTime);
             
         }

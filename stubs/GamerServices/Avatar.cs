@@ -57,7 +57,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
     }
 
-    public class AvatarRenderer
+    public class AvatarRenderer : IDisposable
     {
         public AvatarRenderer(AvatarDescription description, bool useLoadingEffect)
         {
@@ -73,6 +73,13 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         public void Draw(IList<Matrix> bones, AvatarExpression expression)
+        {
+        }
+
+        /// <summary>
+        /// Nothing is drawn, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
         {
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Microsoft.Xna.Framework;
@@ -119,6 +120,8 @@ namespace TriviaGame.Tests
 
                 Assert.Equal(GameState.Complete, game.GameState);
                 Assert.Equal(16f / 36f, game.LastScore);
+                // The cues played (0.2 s silent waves) end, and the audio engine lets them go.
+                WaitFor(() => Field<List<Cue>>(Field<AudioEngine>(game, "audioEngine"), "ActiveCues").Count == 0, "the played cues to end");
             });
         }
 
