@@ -117,7 +117,7 @@ namespace TriviaGame
         {
             get
             {
-                return this.cl;
+                return this.currentLevel;
             }
             set
             {
@@ -128,10 +128,10 @@ namespace TriviaGame
                 if (value >= this.GameLevelData.Count)
                     value = this.GameLevelData.Count - 1;
 
-                this.cl = value;
+                this.currentLevel = value;
             }
         }
-        private int cl;
+        private int currentLevel;
 
         /// <summary>
         /// Percent of last level that was correct.
@@ -187,7 +187,7 @@ namespace TriviaGame
         {
             get
             {
-                return this.gs;
+                return this.gameState;
             }
             set
             {
@@ -196,7 +196,7 @@ namespace TriviaGame
                 if (this.gameStates.ContainsKey(value))
                 {
                     this.gameStates[value].Reset();
-                    this.gs = value;
+                    this.gameState = value;
                 }
                 else
                     throw new System.InvalidOperationException("No game state component found for that value.");
@@ -206,7 +206,7 @@ namespace TriviaGame
         /// Defaults to Intro, the first enum value, which therefore must be registered before the
         /// first Update.
         /// </summary>
-        private GameStateEnum gs;
+        private GameStateEnum gameState;
 
         /// <summary>
         /// Constructs a new Game object.
@@ -348,7 +348,7 @@ namespace TriviaGame
         protected override void Update(GameTime gameTime)
         {
             // Chain to the currently-active game state.
-            this.gameStates[this.gs].Update(gameTime);
+            this.gameStates[this.gameState].Update(gameTime);
 
             // The audio engine processes its cues' state, stops and cleanup once a frame.
             audioEngine.Update();
@@ -374,7 +374,7 @@ namespace TriviaGame
 
                 Color.White);
 
-            this.gameStates[this.gs].Draw(gameTime);
+            this.gameStates[this.gameState].Draw(gameTime);
 
             spriteBatch.End();
 

@@ -81,8 +81,8 @@ namespace TriviaGame.Tests
             {
                 ToLevelSelect(game);
                 LevelSelectState levels = State<LevelSelectState>(game, GameState.LevelSelect);
-                Press(Buttons.DPadRight, () => Field<int>(levels, "cl") == 1, "level 1");
-                Press(Buttons.DPadRight, () => Field<int>(levels, "cl") == 2, "level 2");
+                Press(Buttons.DPadRight, () => Field<int>(levels, "_currentLevel") == 1, "level 1");
+                Press(Buttons.DPadRight, () => Field<int>(levels, "_currentLevel") == 2, "level 2");
                 Released(levels, "aDown");
                 Press(Buttons.A, () => Field<bool>(levels, "dialogOnScreen"), "the trial dialog");
                 Assert.True(Field<bool>(levels, "trialExpired"));
@@ -112,8 +112,8 @@ namespace TriviaGame.Tests
                 Assert.Equal(0, Field<int[]>(questions, "QuestionShuffleIndexes")[0]);
 
                 Answer(game, Buttons.X);
-                Assert.Equal(12, Field<int>(questions, "cp"));
-                Assert.Equal(1, Field<int>(questions, "cq"));
+                Assert.Equal(12, Field<int>(questions, "currentPoints"));
+                Assert.Equal(1, Field<int>(questions, "currentQuestion"));
                 Assert.True(Field<float>(questions, "floatingNumberAlpha") > 0);
                 Answer(game, Buttons.X);
                 Answer(game, Buttons.X);
@@ -171,8 +171,8 @@ namespace TriviaGame.Tests
                 Released(complete, "aDown");
                 Press(Buttons.A, () => game.GameState == GameState.Questions, "the retry");
                 QuestionsState questions = State<QuestionsState>(game, GameState.Questions);
-                Assert.Equal(0, Field<int>(questions, "cp"));
-                Assert.Equal(0, Field<int>(questions, "cq"));
+                Assert.Equal(0, Field<int>(questions, "currentPoints"));
+                Assert.Equal(0, Field<int>(questions, "currentQuestion"));
                 Answer(game, Buttons.Y);
                 Answer(game, Buttons.Y);
                 Answer(game, Buttons.Y);
@@ -224,13 +224,13 @@ namespace TriviaGame.Tests
                 ToLevelSelect(game);
                 LevelSelectState levels = State<LevelSelectState>(game, GameState.LevelSelect);
                 Hold(Buttons.DPadLeft);
-                Assert.Equal(0, Field<int>(levels, "cl"));
+                Assert.Equal(0, Field<int>(levels, "_currentLevel"));
                 Hold(Buttons.DPadRight);
-                Assert.Equal(3, Field<int>(levels, "cl"));
-                Assert.Equal(1, Field<int>(levels, "ofs"));
+                Assert.Equal(3, Field<int>(levels, "_currentLevel"));
+                Assert.Equal(1, Field<int>(levels, "_offset"));
                 Hold(Buttons.DPadLeft);
-                Assert.Equal(0, Field<int>(levels, "cl"));
-                Assert.Equal(0, Field<int>(levels, "ofs"));
+                Assert.Equal(0, Field<int>(levels, "_currentLevel"));
+                Assert.Equal(0, Field<int>(levels, "_offset"));
 
                 game.CurrentLevel = 9;
                 Assert.Equal(3, game.CurrentLevel);

@@ -160,10 +160,10 @@ namespace TriviaGame.Tests
         {
             ToLevelSelect(game);
             LevelSelectState levels = State<LevelSelectState>(game, TrivGame.GameStateEnum.LevelSelect);
-            while (Field<int>(levels, "cl") < level)
+            while (Field<int>(levels, "_currentLevel") < level)
             {
-                int from = Field<int>(levels, "cl");
-                Press(Buttons.DPadRight, () => Field<int>(levels, "cl") != from, "the next level");
+                int from = Field<int>(levels, "_currentLevel");
+                Press(Buttons.DPadRight, () => Field<int>(levels, "_currentLevel") != from, "the next level");
             }
             Released(levels, "aDown");
             Press(Buttons.A, () => game.GameState == TrivGame.GameStateEnum.Questions, "the questions");
@@ -188,7 +188,7 @@ namespace TriviaGame.Tests
         public static void AnswerWorth(TrivGame game, int points)
         {
             QuestionsState questions = State<QuestionsState>(game, TrivGame.GameStateEnum.Questions);
-            int question = Field<int[]>(questions, "QuestionShuffleIndexes")[Field<int>(questions, "cq")];
+            int question = Field<int[]>(questions, "QuestionShuffleIndexes")[Field<int>(questions, "currentQuestion")];
             int answer = Array.FindIndex(game.GameLevelData[game.CurrentLevel].Questions[question].PossibleAnswers, a => a.Points == points);
             Answer(game, new[] { Buttons.X, Buttons.Y, Buttons.A }[answer]);
         }
@@ -196,9 +196,9 @@ namespace TriviaGame.Tests
         public static void Answer(TrivGame game, Buttons button)
         {
             QuestionsState questions = State<QuestionsState>(game, TrivGame.GameStateEnum.Questions);
-            int from = Field<int>(questions, "cq");
+            int from = Field<int>(questions, "currentQuestion");
             Released(questions, button.ToString().ToLower() + "Down");
-            Press(button, () => Field<int>(questions, "cq") != from || game.GameState != TrivGame.GameStateEnum.Questions, "the answer to count");
+            Press(button, () => Field<int>(questions, "currentQuestion") != from || game.GameState != TrivGame.GameStateEnum.Questions, "the answer to count");
         }
     }
 }

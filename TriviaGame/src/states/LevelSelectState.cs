@@ -29,7 +29,7 @@ namespace TriviaGame.states
 
         private float textAlpha = 0;
 
-        private int cl;
+        private int _currentLevel;
         /// <summary>
         /// Clamped to 0..Count-1 and plays the move sound only when the value really changes, so
         /// pressing against either end is silent. With an empty level list Count-1 is -1, so this
@@ -37,14 +37,14 @@ namespace TriviaGame.states
         /// </summary>
         private int currentLevel
         {
-            get { return cl; }
+            get { return _currentLevel; }
             set
             {
                 if (value < 0) value = 0;
                 if (value >= Game.GameLevelData.Count) value = Game.GameLevelData.Count - 1;
-                if (value != cl)
+                if (value != _currentLevel)
                 {
-                    cl = value;
+                    _currentLevel = value;
                     // A missing or failed sound must not stop navigation, so errors are swallowed
                     // here.
                     try { Game.PlaySound("button-press"); }
@@ -52,19 +52,19 @@ namespace TriviaGame.states
                 }
             }
         }
-        private int ofs;
+        private int _offset;
         /// <summary>
         /// First level index shown in the window. Clamped like currentLevel; the Update logic keeps
         /// currentLevel in [Offset, Offset+maxCount).
         /// </summary>
         private int Offset
         {
-            get { return ofs; }
+            get { return _offset; }
             set
             {
                 if (value < 0) value = 0;
                 if (value >= Game.GameLevelData.Count) value = Game.GameLevelData.Count - 1;
-                ofs = value;
+                _offset = value;
             }
         }
 

@@ -20,7 +20,7 @@ namespace TriviaGame.states
 
         bool questionChanged = true;
 
-        int cq;
+        int currentQuestion;
         /// <summary>
         /// Values are clamped to the range from 0 to QuestionCount - 1, so stepping past either end
         /// stays on the first or last question.
@@ -29,7 +29,7 @@ namespace TriviaGame.states
         {
             get
             {
-                return cq;
+                return currentQuestion;
             }
             set
             {
@@ -37,7 +37,7 @@ namespace TriviaGame.states
                     value = 0;
                 if (value >= CurrentLevel.QuestionCount)
                     value = CurrentLevel.QuestionCount - 1;
-                cq = value;
+                currentQuestion = value;
             }
         }
 
@@ -46,7 +46,7 @@ namespace TriviaGame.states
             get { return Game.GameLevelData[Game.CurrentLevel]; }
         }
 
-        int cp;
+        int currentPoints;
         /// <summary>
         /// Negative totals are clamped to 0.
         /// </summary>
@@ -54,13 +54,13 @@ namespace TriviaGame.states
         {
             get
             {
-                return cp;
+                return currentPoints;
             }
             set
             {
                 if (value < 0)
                     value = 0;
-                cp = value;
+                currentPoints = value;
             }
         }
 
