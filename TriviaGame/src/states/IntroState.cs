@@ -192,8 +192,8 @@ namespace TriviaGame.states
 
                 // Target cloud scale is one of 0.5, 0.6, 0.7, 0.8 or 0.9, because random.Next(5)
                 // gives 0 to 4; for example 3 gives 0.5 + 0.3 = 0.8.
-                bCloudRandomScale[i] = 0.5f + ((float)random.Next(5)) / 10.0f;
-                aCloudRandomScale[i] = 0.5f + ((float)random.Next(5)) / 10.0f;
+                bCloudRandomScale[i] = 0.5f + random.Next(5) / 10.0f;
+                aCloudRandomScale[i] = 0.5f + random.Next(5) / 10.0f;
             }
             
             // Only the first parcel and the first cloud of each column start moving; the others
@@ -412,7 +412,7 @@ namespace TriviaGame.states
                     if (aCloudPosition[i].Y > -cloudTx.Height)
                     {
                         aCloudPosition[i] -= new 
-                            Vector2((float)wind / 10, 0.5f);
+                            Vector2(wind / 10, 0.5f);
                     }
                     else
                     {
@@ -425,13 +425,13 @@ namespace TriviaGame.states
                         {
                             aCloudMove[0] = true;
                             aCloudRandomScale[0] =
-                                0.5f + ((float)random.Next(5)) / 10.0f;
+                                0.5f + random.Next(5) / 10.0f;
                         }
                         else
                         {
                             aCloudMove[i + 1] = true;
                             aCloudRandomScale[i + 1] =
-                                0.5f + ((float)random.Next(5)) / 10.0f;
+                                0.5f + random.Next(5) / 10.0f;
                         }
                         // wind is shared by both columns, so a reset in either column changes the
                         // drift of every moving cloud.
@@ -458,7 +458,7 @@ namespace TriviaGame.states
                     if (bCloudPosition[i].Y > -cloudTx.Height)
                     {
                         bCloudPosition[i] -=
-                            new Vector2((float)wind / 10, 0.5f);
+                            new Vector2(wind / 10, 0.5f);
                     }
                     else
                     {
@@ -471,13 +471,13 @@ namespace TriviaGame.states
                         {
                             bCloudMove[0] = true;
                             bCloudRandomScale[0] =
-                                0.5f + ((float)random.Next(5)) / 10.0f;
+                                0.5f + random.Next(5) / 10.0f;
                         }
                         else
                         {
                             bCloudMove[i + 1] = true;
                             bCloudRandomScale[i + 1] =
-                                0.5f + ((float)random.Next(5)) / 10.0f;
+                                0.5f + random.Next(5) / 10.0f;
                         }
                         wind = 5 - random.Next(10);
                     }

@@ -108,7 +108,7 @@ namespace TriviaGame.states
 
         public LevelSelectState(TrivGame game, SpriteBatch spriteBatch) : base(game, spriteBatch)
         {
-            instructions = Game.GameStrings["LevelSelectInstructions"];
+            instructions = Game.GameStrings[TrivGame.GameStringKeys.LEVEL_SELECT_INSTRUCTIONS];
             instrucFont = Game.Content.Load<SpriteFont>(@"fonts\Subtitle");
             instrucFontSmall = Game.Content.Load<SpriteFont>(@"fonts\SubtitleSmall");
             instrucPos = new Vector2();
@@ -381,7 +381,7 @@ namespace TriviaGame.states
                         showLeds[i] = false;
                     }
                     // signedOffIndex comes from a PlayerIndex, so it is 0..3 and within showLeds.
-                    showLeds[(Int32)signedOffIndex] = true;
+                    showLeds[signedOffIndex] = true;
                     stopSearchTimer = 0.0f;
                 }
                 // Once stopSearch is set it stays set until LaunchOnScreenMessage, so the lights
@@ -400,7 +400,7 @@ namespace TriviaGame.states
                         {
                             showLeds[i] = false;
                         }
-                        showLeds[(Int32)ledIndex] = true;
+                        showLeds[ledIndex] = true;
                         ledTimer = 0.0f;
                     }
                 }
@@ -526,13 +526,13 @@ namespace TriviaGame.states
                         // searching, green under yellow once settled.
                         if (stopSearch == false)
                         {
-                            SpriteBatch.Draw(Game.Content.Load<Texture2D>(@"textures\guide\ledyellow_" + ((char)letters[i]).ToString().ToUpper()), ledPosition, Color.White * textAlpha);
-                            SpriteBatch.Draw(Game.Content.Load<Texture2D>(@"textures\guide\ledgreen_" + ((char)letters[i]).ToString().ToUpper()), ledPosition, Color.White * textAlpha);
+                            SpriteBatch.Draw(Game.Content.Load<Texture2D>(@"textures\guide\ledyellow_" + letters[i].ToString().ToUpper()), ledPosition, Color.White * textAlpha);
+                            SpriteBatch.Draw(Game.Content.Load<Texture2D>(@"textures\guide\ledgreen_" + letters[i].ToString().ToUpper()), ledPosition, Color.White * textAlpha);
                         }
                         else
                         {
-                            SpriteBatch.Draw(Game.Content.Load<Texture2D>(@"textures\guide\ledgreen_" + ((char)letters[i]).ToString().ToUpper()), ledPosition, Color.White * textAlpha);
-                            SpriteBatch.Draw(Game.Content.Load<Texture2D>(@"textures\guide\ledyellow_" + ((char)letters[i]).ToString().ToUpper()), ledPosition, Color.White * textAlpha);
+                            SpriteBatch.Draw(Game.Content.Load<Texture2D>(@"textures\guide\ledgreen_" + letters[i].ToString().ToUpper()), ledPosition, Color.White * textAlpha);
+                            SpriteBatch.Draw(Game.Content.Load<Texture2D>(@"textures\guide\ledyellow_" + letters[i].ToString().ToUpper()), ledPosition, Color.White * textAlpha);
                         }
                     }
                 }

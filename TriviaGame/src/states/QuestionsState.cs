@@ -171,8 +171,8 @@ namespace TriviaGame.states
                 Game.Content.Load<SpriteFont>("fonts\\Subtitle"));
             SpriteBatch.DrawString(Game.Content.Load<SpriteFont>("fonts\\Subtitle"), wrapped, new Vector2(395, 225), Color.White * textAlpha);
 
-            SpriteBatch.DrawString(Game.Content.Load<SpriteFont>("fonts\\Subtitle"), CurrentPoints + " " + Game.GameStrings["PointsCaption"], new Vector2(829, 649), titleLoaded ? Color.Black : Color.Black * textAlpha);
-            SpriteBatch.DrawString(Game.Content.Load<SpriteFont>("fonts\\Subtitle"), CurrentPoints + " " + Game.GameStrings["PointsCaption"], new Vector2(825, 645), titleLoaded ? Color.White : Color.White * textAlpha);
+            SpriteBatch.DrawString(Game.Content.Load<SpriteFont>("fonts\\Subtitle"), CurrentPoints + " " + Game.GameStrings[TrivGame.GameStringKeys.POINTS_CAPTION], new Vector2(829, 649), titleLoaded ? Color.Black : Color.Black * textAlpha);
+            SpriteBatch.DrawString(Game.Content.Load<SpriteFont>("fonts\\Subtitle"), CurrentPoints + " " + Game.GameStrings[TrivGame.GameStringKeys.POINTS_CAPTION], new Vector2(825, 645), titleLoaded ? Color.White : Color.White * textAlpha);
             DrawAnswers();
             DrawFloatingNumber();
             base.Draw(gameTime);
@@ -215,7 +215,7 @@ namespace TriviaGame.states
         private void CompleteLevel()
         {
             // The score is a fraction of the level's total, for example 30 of 60 points gives 0.5.
-            Game.LastScore = (float)((float)CurrentPoints / (float)CurrentLevel.TotalPoints);
+            Game.LastScore = (float)CurrentPoints / CurrentLevel.TotalPoints;
 
             Game.GameState = TrivGame.GameStateEnum.Complete;
         }
@@ -224,7 +224,7 @@ namespace TriviaGame.states
         {
             get
             {
-                return ((float)CurrentQuestion / ((float)CurrentLevel.QuestionCount));
+                return (float)CurrentQuestion / CurrentLevel.QuestionCount;
             }
         }
 
