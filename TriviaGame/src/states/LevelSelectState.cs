@@ -479,11 +479,10 @@ namespace TriviaGame.states
 
         public override void Draw(GameTime gameTime)
         {
-            Int32 bs = MAX_BUTTON_SIZE;
-            Int32 bs2 = 400;
+            Int32 buttonHeight = 400;
             // Evenly spaced gaps around the cards. Example: 1280 wide with 3 cards of 300 gives
             // (1280-900)/4 = 95 px per gap. Division by maxCount+1 is never zero.
-            Int32 spacing = (Game.Resolution.X - (bs * maxCount)) / (maxCount + 1);
+            Int32 spacing = (Game.Resolution.X - (MAX_BUTTON_SIZE * maxCount)) / (maxCount + 1);
 
             SpriteBatch.Draw(Game.Content.Load<Texture2D>(@"textures\levels_title_bg"), new Rectangle(25, 25, Game.Resolution.X - 50, 150), Color.White * textAlpha);
             char[] letters = "ABCD".ToCharArray();
@@ -584,8 +583,6 @@ namespace TriviaGame.states
                 SpriteBatch.DrawString(instrucFontSmall, "Buy Game", new Vector2(Game.Resolution.X / 2 - 50, 210), Color.White * textAlpha);
             }
 
-            Color bon = Color.Lime;
-            Color bof = Color.White;
             Int32 j = 0;
             // j counts cards from the left of the window, while i is the level index; the texture
             // names are one-based, so level i uses "level" + (i+1).
@@ -593,8 +590,8 @@ namespace TriviaGame.states
             {
                 // Selected card is opaque with lime text; the others are drawn at 25% opacity.
                 float op = i == currentLevel ? 1.0f : 0.25f;
-                Color txtColor = i == currentLevel ? bon : bof;
-                Rectangle rect = new Rectangle(spacing + (bs + spacing) * j, 225, bs, bs2);
+                Color txtColor = i == currentLevel ? Color.Lime : Color.White;
+                Rectangle rect = new Rectangle(spacing + (MAX_BUTTON_SIZE + spacing) * j, 225, MAX_BUTTON_SIZE, buttonHeight);
                 SpriteBatch.Draw(Game.Content.Load<Texture2D>("textures\\level_images\\level" + (i+1)), rect, Color.White * textAlpha * op);
                 SpriteBatch.Draw(Game.Content.Load<Texture2D>("textures\\level_images\\mask"), rect, Color.White * textAlpha * op);
                 if (Game.GameFull == false)

@@ -101,11 +101,11 @@ namespace TriviaGame.states
 
         private void DrawAnswers()
         {
-            int x = Game.Resolution.X / 3 * 2 /3 - 40;
-            int y = Game.Resolution.Y / 3 - 100;
+            int answerWidth = Game.Resolution.X / 3 * 2 /3 - 40;
+            int answerHeight = Game.Resolution.Y / 3 - 100;
 
-            int wt = 88;
-            int st = 88;
+            int buttonWidth = 88;
+            int buttonHeight = 88;
 
             // Answer index i is drawn with button X, Y or A, which matches the buttons that
             // SelectAnswer(0), (1) and (2) respond to in Update.
@@ -114,11 +114,11 @@ namespace TriviaGame.states
             for (int i = 0; i < CurrentLevel.Questions[QuestionShuffleIndexes[CurrentQuestion]].PossibleAnswers.Length; i++)
             {
 
-                StringBuilder wrapped = TextWrap.WrapText(CurrentLevel.Questions[QuestionShuffleIndexes[CurrentQuestion]].PossibleAnswers[i].AnswerText, x - 10, Game.Content.Load<SpriteFont>("fonts\\Answers"));
+                StringBuilder wrapped = TextWrap.WrapText(CurrentLevel.Questions[QuestionShuffleIndexes[CurrentQuestion]].PossibleAnswers[i].AnswerText, answerWidth - 10, Game.Content.Load<SpriteFont>("fonts\\Answers"));
                 
-                Rectangle rect = new Rectangle(395 + (x + 15) * i, Game.Resolution.Y - 200 - y, x, y);
+                Rectangle rect = new Rectangle(395 + (answerWidth + 15) * i, Game.Resolution.Y - 200 - answerHeight, answerWidth, answerHeight);
 
-                Rectangle buttonOuter = new Rectangle(445 + (wt + 114) * i, Game.Resolution.Y - 210 - st, wt, st);
+                Rectangle buttonOuter = new Rectangle(445 + (buttonWidth + 114) * i, Game.Resolution.Y - 210 - buttonHeight, buttonWidth, buttonHeight);
     
                 SpriteBatch.Draw(Game.Content.Load<Texture2D>("textures\\button_" + chars[i].ToString().ToLower()), rect, (currentFlashing == i) ? Color.White * flashingAlpha : Color.White);
                 SpriteBatch.Draw(Game.Content.Load<Texture2D>("textures\\buttons\\buttonGlow_" + chars[i].ToString().ToUpper()), buttonOuter, (currentFlashing == i) ? Color.White * flashingAlpha : Color.White);

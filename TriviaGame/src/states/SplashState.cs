@@ -18,9 +18,9 @@ namespace TriviaGame.states
         /// </summary>
         private Rectangle iconRect;
         /// <summary>
-        /// Used as the destination rectangle of the start image, not as a text position.
+        /// Rendering area for the start image.
         /// </summary>
-        private Rectangle subtitlePos;
+        private Rectangle startImgRect;
         private Vector2 titlePos;
    
 
@@ -114,12 +114,12 @@ namespace TriviaGame.states
             // formatted text is not drawn here; the start image is drawn instead.
             this.subtitleText = string.Format(this.subtitleText, this.startButton);
             this.startImg = this.Game.Content.Load<Texture2D>("textures\\start");
-            this.subtitlePos = new Rectangle();
-            this.subtitlePos.Width = 250;
-            this.subtitlePos.Height = 100;
-            this.subtitlePos.X = (this.Game.Resolution.X / 2) - subtitlePos.Width/2;
+            this.startImgRect = new Rectangle();
+            this.startImgRect.Width = 250;
+            this.startImgRect.Height = 100;
+            this.startImgRect.X = (this.Game.Resolution.X / 2) - startImgRect.Width/2;
             // 100 px above the bottom edge: 768 - 100 - 100 = 568.
-            this.subtitlePos.Y = (this.Game.Resolution.Y-100-subtitlePos.Height);
+            this.startImgRect.Y = (this.Game.Resolution.Y-100-startImgRect.Height);
 
             this.bgSong = this.Game.Content.Load<Song>("sfx\\background");
 
@@ -247,7 +247,7 @@ namespace TriviaGame.states
 
             
 
-            SpriteBatch.Draw(startImg, this.subtitlePos,
+            SpriteBatch.Draw(startImg, this.startImgRect,
                     Color.White * this.textAlpha);
             
 
