@@ -10,7 +10,7 @@ using Microsoft.Xna.Framework.Input;
 
 namespace TriviaGame {
     /// <summary>
-    /// Something graphics-related.
+    /// Draws the player's avatar, under a fading black overlay, on the question screen.
     /// </summary>
     public class AvatarManager : DrawableGameComponent{
 
